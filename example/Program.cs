@@ -30,19 +30,8 @@ namespace panel_template
             panel.Right2Left = args.Contains("rtl");
             panel.deleOnMouseActivate = () => Console.WriteLine("mouse activate");
 
-            Label title = new Label();
-            title.Text = "Title";
-            title.Font = new Font(panel.Font.FontFamily, CPanelTemplate.TITLE_FONT_SIZE);
-            title.AutoSize = true;
-            title.Location = new Point(10, 10);
-            panel.Controls.Add(title);
-
-            Label topic = new Label();
-            topic.Text = "Topic";
-            topic.Font = new Font(panel.Font.FontFamily, CPanelTemplate.TOPIC_FONT_SIZE);
-            topic.AutoSize = true;
-            topic.Location = new Point(10, 50);
-            panel.Controls.Add(topic);
+            AddLabel(panel, "Title", new Point(10, 10)).Font = new Font(panel.Font.FontFamily, CPanelTemplate.TITLE_FONT_SIZE);
+            AddLabel(panel, "Topic", new Point(10, 50)).Font = new Font(panel.Font.FontFamily, CPanelTemplate.TOPIC_FONT_SIZE);
 
             // The button takes the focus at start, and takes it back from the spin box on a click.
             Button close = new Button();
@@ -59,11 +48,7 @@ namespace panel_template
             // Lines that reach past the window's right and bottom edges, so both scroll bars show.
             for (int i = 1; i <= 20; i++)
             {
-                Label line = new Label();
-                line.Text = "Line " + i;
-                line.AutoSize = true;
-                line.Location = new Point(10 + i * 20, 100 + i * 30);
-                panel.Controls.Add(line);
+                AddLabel(panel, "Line " + i, new Point(10 + i * 20, 100 + i * 30));
             }
 
             Form form = new Form();
@@ -75,6 +60,16 @@ namespace panel_template
             Console.WriteLine("font {0} {1}, topic {2}, title {3}, Right2Left {4}", panel.Font.OriginalFontName,
                 panel.Font.Size, CPanelTemplate.TOPIC_FONT_SIZE, CPanelTemplate.TITLE_FONT_SIZE, panel.Right2Left);
             Application.Run(form);
+        }
+
+        private static Label AddLabel(Control parent, string text, Point location)
+        {
+            Label label = new Label();
+            label.Text = text;
+            label.AutoSize = true;
+            label.Location = location;
+            parent.Controls.Add(label);
+            return label;
         }
     }
 }
