@@ -33,7 +33,7 @@ namespace panel_template
             AddLabel(panel, "Title", new Point(10, 10)).Font = new Font(panel.Font.FontFamily, CPanelTemplate.TITLE_FONT_SIZE);
             AddLabel(panel, "Topic", new Point(10, 50)).Font = new Font(panel.Font.FontFamily, CPanelTemplate.TOPIC_FONT_SIZE);
 
-            // The button takes the focus at start, and takes it back from the spin box on a click.
+            // The button takes the focus at start, so the spin box has it only once entered, and Tab leaves it.
             Button close = new Button();
             close.Text = "Close";
             close.Location = new Point(10, 90);
