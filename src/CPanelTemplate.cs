@@ -180,6 +180,7 @@ namespace panel_template
         /// Required designer variable.
         /// </summary>
         private System.ComponentModel.Container components = null;
+        private Font panelFont = null;
         public CPanelTemplate()
         {
             LocationX = 0;
@@ -295,11 +296,11 @@ namespace panel_template
             // The font is fixed at construction; panels made earlier keep their old font.
             if (FONT_FAMILY != null && (float)0 != FONT_SIZE)
             {
-                this.Font = new Font(FONT_FAMILY, FONT_SIZE);
+                this.Font = panelFont = new Font(FONT_FAMILY, FONT_SIZE);
             }
             else
             {
-                this.Font = new Font(DEFAULT_FONT_FAMILY, DEFAULT_FONT_SIZE);
+                this.Font = panelFont = new Font(DEFAULT_FONT_FAMILY, DEFAULT_FONT_SIZE);
             }
         }
         private const string DEFAULT_FONT_FAMILY = "Arial Unicode MS";
@@ -345,6 +346,8 @@ namespace panel_template
                 {
                     components.Dispose();
                 }
+                // Controls do not dispose a font they are given, so the panel releases its own.
+                panelFont.Dispose();
             }
             base.Dispose(disposing);
         }
