@@ -294,7 +294,7 @@ namespace panel_template
         {
             // A zero shared size means no font was configured, so the defaults are used instead.
             // The font is fixed at construction; panels made earlier keep their old font.
-            if (FONT_FAMILY != null && (float)0 != FONT_SIZE)
+            if (FONT_FAMILY != null && 0 != FONT_SIZE)
             {
                 this.Font = panelFont = new Font(FONT_FAMILY, FONT_SIZE);
             }
@@ -319,7 +319,7 @@ namespace panel_template
         /// </summary>
         public static void SetFontProperties(string fontFamily, float fontSize, float topicFontSize, float titleFontSize)
         {
-            if (fontFamily != null && !fontFamily.Equals(string.Empty) && (float)0 != fontSize)
+            if (fontFamily != null && !fontFamily.Equals(string.Empty) && 0 != fontSize)
             {
                 FONT_FAMILY = fontFamily;
                 FONT_SIZE = fontSize;
